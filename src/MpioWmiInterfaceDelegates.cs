@@ -1,0 +1,30 @@
+using System.Collections;
+
+
+
+namespace csgui
+{
+	/// <summary>
+	/// Summary description for Delegates.
+	/// </summary>
+	public delegate void ConnectionEstablished(MpioWmiInterface mpioInterface);
+	/// <summary>
+	/// Raised with the interface that made the connection, for the case where that connection found
+	/// no MPIO.
+	/// </summary>
+	public delegate void ConnectionNoMpio(MpioWmiInterface mpioInterface);
+	public delegate void ConnectionError(MpioWmiInterface mpioInterface);
+
+
+	/// <summary>
+	/// Carries the one drive that changed, together with the interface that reported it.
+	/// </summary>
+	public delegate void LogicalDriveChanged(MpioWmiInterface mpioInterface, MpioWmiLogicalDrive ld);
+
+	/// <summary>
+	/// Carries the whole table of drives and not a single change; the shown code does not define
+	/// its keys or values.
+	/// </summary>
+	public delegate void LogicalDriveListChanged(MpioWmiInterface mpioInterface, Hashtable logicalDrives);
+
+}
