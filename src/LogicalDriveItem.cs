@@ -58,6 +58,37 @@ namespace csgui
                 }
         }
 
+        /// <summary>
+        /// Each layout rectangle is where OnPaint draws that part, so that tooltips and clicks find
+        /// what is painted there. Path columns start where the header texts do, 12, 63, 158 and 230
+        /// px from the header's left, and each path row is 14 px high.
+        /// </summary>
+        public LogicalDriveItem()
+        {
+            InitializeComponent();
+
+            rectVolumes = new Rectangle(202, 7, 52, 14);
+            rectPathSelectionPolicy = new Rectangle(165, 31, 100, 14);
+            rectCluster = new Rectangle(280, 28, 16, 16);
+            rectPathsHeader = new Rectangle(80, 60, 320, 20);
+            rectPathsList = new Rectangle(80, 80, 320, 0);
+            sizePath = new Size(320, 14);
+            rectPathState = new Rectangle(12, 0, 51, 14);
+            rectPathAddress = new Rectangle(63, 0, 95, 14);
+            rectPathController = new Rectangle(158, 0, 72, 14);
+            rectPathPreferred = new Rectangle(262, 0, 11, 11);
+        }
+
+        /// <summary>
+        /// The item sits in the main form's drive panel; the form holds the images, the plus/minus
+        /// image list, layoutList and the interface that the item uses.
+        /// </summary>
+        protected override void OnParentChanged(EventArgs e)
+        {
+            mform = FindForm() as SvpmMainForm;
+            base.OnParentChanged(e);
+        }
+
         #region Components
 
         private System.ComponentModel.IContainer components;

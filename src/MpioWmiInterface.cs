@@ -779,7 +779,14 @@ namespace csgui
 
 					// Short pause before announcing the connection. The worker threads are started
 					// only after the event has been raised.
-					Thread.Sleep(700);
+					try
+					{
+						Thread.Sleep(700);
+					}
+					catch (ThreadInterruptedException e)
+					{
+						Console.WriteLine("Inturrupted! Shutting down. - " + e.Message);
+					}
 					ConnectionEstablishedEvent(this);
 					volumeThread = new Thread(new ThreadStart(startVolumeThreadEntrance));
 					volumeThread.Start();

@@ -426,6 +426,13 @@ namespace csgui
 		public SvpmMainForm()
 		{
 			InitializeComponent();
+			Text = VersionInfo.SvpmProductName;
+
+			// The images the drive rows draw ship with the form's resources.
+			System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(SvpmMainForm));
+			clusterImage = (Image)resources.GetObject("clusterImage");
+			radioOnImage = (Image)resources.GetObject("radioOnImage");
+			radioOffImage = (Image)resources.GetObject("radioOffImage");
 			
 			// Set up the logical drives list
 			alLogicalDrives = new ArrayList();
@@ -450,6 +457,9 @@ namespace csgui
 			
 			// No item has a drive yet, so this first layout hides them all.
 			layoutList();			
+
+			// The window opens on the local host, written as Change Host writes an empty entry.
+			startNewSession(@"\\" + Environment.MachineName);
 		}
 		
 		protected override void Dispose( bool disposing )
