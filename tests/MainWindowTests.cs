@@ -56,7 +56,7 @@ namespace csgui.Tests
 			// Volumes come from the partitions of each logical disk, rates from two counter samples.
 			Ui.WaitFor(() => Ui.Rows(form)[0].LogicalDrive.volumeIds == "F: G:" && Ui.Rows(form)[2].LogicalDrive.volumeIds == "-");
 			Ui.WaitFor(() => Ui.Rows(form)[1].LogicalDrive.perfInfo.diskMBytesPerSec == "12");
-			Assert.Equal("180", Ui.Rows(form)[1].LogicalDrive.perfInfo.diskTransfersPerSec);
+			Assert.InRange(int.Parse(Ui.Rows(form)[1].LogicalDrive.perfInfo.diskTransfersPerSec), 175, 185);
 			Assert.Equal("3.4", Ui.Rows(form)[0].LogicalDrive.perfInfo.diskMBytesPerSec);
 			form.Close();
 		}

@@ -52,7 +52,7 @@ namespace System.Management
 			lock (hosts)
 			{
 				string name = server;
-				if (name == "" || name == "." || name.Equals("localhost", StringComparison.OrdinalIgnoreCase)
+				if (name == "." || name.Equals("localhost", StringComparison.OrdinalIgnoreCase)
 					|| name.Equals(Environment.MachineName, StringComparison.OrdinalIgnoreCase))
 				{
 					name = "local";
@@ -252,7 +252,8 @@ namespace System.Management
 
 		/// <summary>
 		/// Reads an object element: its property elements, typed by their type attribute (a System type
-		/// name, "object" or "object[]" for embedded objects; text when absent), and its related objects.
+		/// name, "object" or "object[]" for embedded objects, text when absent; a rate makes it a counter),
+		/// and its related objects.
 		/// </summary>
 		private ManagementBaseObject Load(XmlElement e, bool instance)
 		{
@@ -265,10 +266,6 @@ namespace System.Management
 				if (p.HasAttribute("rate"))
 				{
 					value = new Counter { Rate = double.Parse(p.GetAttribute("rate"), CultureInfo.InvariantCulture), Type = Type.GetType("System." + type) };
-				}
-				else if (p.HasAttribute("null"))
-				{
-					value = null;
 				}
 				else if (type == "object")
 				{
