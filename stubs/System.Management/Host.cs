@@ -51,12 +51,7 @@ namespace System.Management
 		{
 			lock (hosts)
 			{
-				string name = server;
-				if (name == "." || name.Equals("localhost", StringComparison.OrdinalIgnoreCase)
-					|| name.Equals(Environment.MachineName, StringComparison.OrdinalIgnoreCase))
-				{
-					name = "local";
-				}
+				string name = server.Equals(Environment.MachineName, StringComparison.OrdinalIgnoreCase) ? "local" : server;
 				Host host;
 				if (!hosts.TryGetValue(name, out host))
 				{
