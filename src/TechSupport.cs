@@ -474,6 +474,7 @@ namespace csgui
                 // is overwritten.
                 StreamWriter file = new StreamWriter("svpmDiagDump.txt", false);
                 mform.mpioInterface.DiagnosticDump(file);
+                file.Close();
             }
             catch (Exception ex)
             {

@@ -1,57 +1,33 @@
 using System;
 using System.IO;
 using System.Windows.Forms;
-using Microsoft.Win32;
 using Xunit;
 
 namespace csgui.Tests
 {
 	public class TracingTests
 	{
-		const string GlobalLogger = @"SYSTEM\CurrentControlSet\Control\WMI\GlobalLogger";
-
 		[Fact]
 		public void TechSupportShowsVersionsAndTogglesBootTimeTracing()
 		{
 			SvpmMainForm form = Ui.ConnectedMainForm();
-			// The first key of the path that enabling tracing creates, removed again at the end.
-			string created = null;
-			string path = "";
-			foreach (string part in GlobalLogger.Split('\\'))
+			Ui.Answer<TechSupport>(() => Ui.Call(form, "lnkTechSupport_LinkClicked", null, null), dialog =>
 			{
-				path = path.Length == 0 ? part : path + "\\" + part;
-				if (created == null && Registry.LocalMachine.OpenSubKey(path) == null)
-				{
-					created = path;
-				}
-			}
-			try
-			{
-				Ui.Answer<TechSupport>(() => Ui.Call(form, "lnkTechSupport_LinkClicked", null, null), dialog =>
-				{
-					Assert.Equal(VersionInfo.SvpmVersionFull, Ui.Get<Label>(dialog, "lblGuiVersion").Text);
-					Assert.Equal("6.1.7601.17514", Ui.Get<Label>(dialog, "lblMpioVersion").Text);
-					Label state = Ui.Get<Label>(dialog, "lblTracingEnabled");
-					LinkLabel toggle = Ui.Get<LinkLabel>(dialog, "lnkEnableTracing");
-					Assert.Equal("Disabled", state.Text);
+				Assert.Equal(VersionInfo.SvpmVersionFull, Ui.Get<Label>(dialog, "lblGuiVersion").Text);
+				Assert.Equal("6.1.7601.17514", Ui.Get<Label>(dialog, "lblMpioVersion").Text);
+				Label state = Ui.Get<Label>(dialog, "lblTracingEnabled");
+				LinkLabel toggle = Ui.Get<LinkLabel>(dialog, "lnkEnableTracing");
+				Assert.Equal("Disabled", state.Text);
 
-					Ui.MessageBoxText(() => Ui.Call(dialog, "lnkEnableTracing_LinkClicked", null, null));
-					Assert.Equal("Enabled", state.Text);
-					Assert.Equal("[disable]", toggle.Text);
+				Ui.MessageBoxText(() => Ui.Call(dialog, "lnkEnableTracing_LinkClicked", null, null));
+				Assert.Equal("Enabled", state.Text);
+				Assert.Equal("[disable]", toggle.Text);
 
-					Ui.MessageBoxText(() => Ui.Call(dialog, "lnkEnableTracing_LinkClicked", null, null));
-					Assert.Equal("Disabled", state.Text);
-					Assert.Equal("[enable]", toggle.Text);
-					dialog.Close();
-				});
-			}
-			finally
-			{
-				if (created != null)
-				{
-					Registry.LocalMachine.DeleteSubKeyTree(created, false);
-				}
-			}
+				Ui.MessageBoxText(() => Ui.Call(dialog, "lnkEnableTracing_LinkClicked", null, null));
+				Assert.Equal("Disabled", state.Text);
+				Assert.Equal("[enable]", toggle.Text);
+				dialog.Close();
+			});
 			form.Close();
 		}
 
@@ -65,7 +41,11 @@ namespace csgui.Tests
 
 			Ui.Answer<TechSupport>(() => Ui.Call(form, "lnkTechSupport_LinkClicked", null, null), dialog =>
 			{
-				Ui.MessageBoxText(() => Ui.Call(dialog, "lnkGetTrace_LinkClicked", null, null));
+				string notice = Ui.MessageBoxText(() => Ui.Call(dialog, "lnkGetTrace_LinkClicked", null, null));
+				Assert.Contains("Driver trace will appear in notepad.", notice);
+				// The first dump is closed, so a second click rewrites it and again shows only the notice.
+				File.WriteAllText(Path.Combine(Ui.Folder, "svpmDiagDump.txt"), "");
+				Assert.Equal(notice, Ui.MessageBoxText(() => Ui.Call(dialog, "lnkGetTrace_LinkClicked", null, null)));
 				dialog.Close();
 			});
 			Ui.WaitFor(() => File.Exists(trace) && new FileInfo(trace).Length > 0);

@@ -29,6 +29,14 @@ namespace csgui.Tests
 			// the script through PATH.
 			Environment.CurrentDirectory = Folder;
 			Environment.SetEnvironmentVariable("PATH", Path.Combine(Folder, "tracing") + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+			// A registry of the run's own, read by Mono and tl.bat, so tracing left enabled on the machine
+			// changes nothing here.
+			string registry = Path.Combine(Folder, "registry");
+			if (Directory.Exists(registry))
+			{
+				Directory.Delete(registry, true);
+			}
+			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
 		}
 
 		const BindingFlags Members = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
@@ -106,7 +114,7 @@ namespace csgui.Tests
 		}
 
 		/// <summary>
-		/// Runs open, which shows a modal dialog of type T, and answers that dialog with answer. A failed
+		/// Runs open, which shows a modal dialog of type T, and answers each such dialog with answer. A failed
 		/// answer closes the dialog and is thrown here.
 		/// </summary>
 		public static void Answer<T>(Action open, Action<T> answer) where T : Form
@@ -117,27 +125,29 @@ namespace csgui.Tests
 		public static void Answer(Action open, Func<Form, bool> match, Action<Form> answer)
 		{
 			Exception failure = null;
-			bool answered = false;
+			List<Form> answered = new List<Form>();
+			bool busy = false;
 			System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer();
 			timer.Interval = 50;
 			timer.Tick += delegate
 			{
-				Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && match(f));
+				Form dialog = busy ? null : Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && match(f) && !answered.Contains(f));
 				if (dialog == null)
 				{
 					return;
 				}
-				timer.Stop();
-				answered = true;
+				busy = true;
+				answered.Add(dialog);
 				try
 				{
 					answer(dialog);
 				}
 				catch (Exception e)
 				{
-					failure = e;
+					failure = failure ?? e;
 					dialog.Close();
 				}
+				busy = false;
 			};
 			timer.Start();
 			try
@@ -152,21 +162,21 @@ namespace csgui.Tests
 			{
 				ExceptionDispatchInfo.Capture(failure).Throw();
 			}
-			Assert.True(answered, "no dialog opened");
+			Assert.True(answered.Count > 0, "no dialog opened");
 		}
 
 		/// <summary>
-		/// Runs open, which shows a message box, and returns the box's text.
+		/// Runs open, which shows one message box or more, and returns their texts, one a line.
 		/// </summary>
 		public static string MessageBoxText(Action open)
 		{
-			string text = null;
+			List<string> texts = new List<string>();
 			Answer(open, f => f.GetType().Name == "MessageBoxForm", box =>
 			{
-				text = (string)box.GetType().GetField("msgbox_text", Members).GetValue(box);
+				texts.Add((string)box.GetType().GetField("msgbox_text", Members).GetValue(box));
 				box.Close();
 			});
-			return text;
+			return string.Join("\n", texts);
 		}
 	}
 }
