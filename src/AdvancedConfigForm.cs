@@ -73,6 +73,7 @@ namespace csgui
             // and the Icon constructor throws.
             Stream stream = self.GetManifestResourceStream("csgui.App.ico");
             this.Icon = new Icon(stream);
+            stream.Close();
             this.mform = pform;
             loadValues();
         }
@@ -630,8 +631,11 @@ namespace csgui
             if (configInfo.mIsValid)
             {
                 chkAutoBalance.Checked = configInfo.mAutoBalanceEnabled;
+                chkAutoBalance.Enabled = true;
                 textInitialRebalanceInterval.Text = configInfo.mInitialRebalanceInterval.ToString();
+                textInitialRebalanceInterval.Enabled = true;
                 textRebalanceInterval.Text = configInfo.mRebalanceInterval.ToString();
+                textRebalanceInterval.Enabled = true;
                 toolTip.Active = false;
             }
             else

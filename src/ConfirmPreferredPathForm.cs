@@ -44,6 +44,7 @@ namespace csgui
 			// then fails.
 			Stream s = assm.GetManifestResourceStream("csgui.App.ico");
 			this.Icon = new Icon(s);
+			s.Close();
 
 			string message = "", path = "";
 			// pathIndex must be a valid index into ld.paths. Port 2, path 0, target 1, LUN 5 gives

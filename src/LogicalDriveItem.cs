@@ -302,6 +302,20 @@ namespace csgui
                     // row.
                     rectPathsList.Height = ldData.paths.Length * sizePath.Height + 1;
                     g.DrawRectangle(penBlack, rectPathsList);
+
+                    fgColorBrush.Dispose();
+                    mpioBrush.Dispose();
+                    fontTitle.Dispose();
+                    fontValue.Dispose();
+                    fontValueBig.Dispose();
+                    fontValueSmaller.Dispose();
+                    fontMpio.Dispose();
+                    penBlack.Dispose();
+                    bkgBrushBlack.Dispose();
+                    pathHeaderPath.Dispose();
+                    pathHeaderPathBrush.Dispose();
+                    altBkgs[0].Dispose();
+                    altBkgs[1].Dispose();
                 }
                 catch (Exception ex)
                 {
@@ -414,6 +428,7 @@ namespace csgui
 			Console.WriteLine("modify path selection policy.");
                 ModifyPathSelectionPolicyForm pspForm = new ModifyPathSelectionPolicyForm(this.mform, this.ldData);
                 DialogResult res = pspForm.ShowDialog();
+                pspForm.Dispose();
                 Console.WriteLine(res);
                 if (res.Equals(DialogResult.OK))
                 {
@@ -438,6 +453,7 @@ namespace csgui
                     // clicked.
                     ConfirmPreferredPathForm confirmForm = new ConfirmPreferredPathForm( this.ldData, i);
                     DialogResult res = confirmForm.ShowDialog();
+                    confirmForm.Dispose();
                     Console.WriteLine(res);
                     if (res.Equals(DialogResult.Yes))
                     {

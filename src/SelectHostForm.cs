@@ -38,6 +38,7 @@ namespace csgui
 			Assembly assm = Assembly.GetExecutingAssembly();
 			Stream s = assm.GetManifestResourceStream("csgui.App.ico");
 			this.Icon = new Icon(s);
+			s.Close();
 
 			txtHostName.Text = hostName;
 		}

@@ -378,6 +378,7 @@ namespace csgui
 			{
 				Console.WriteLine("returned from show dialog: canceled.");
 			}
+			frmHost.Dispose();
 		
 		}
 
@@ -391,6 +392,7 @@ namespace csgui
 
 			// Show the dialog modally and determine if DialogResult = OK.
 			result = frmAdvanced.ShowDialog();
+			frmAdvanced.Dispose();
 			
 			Console.WriteLine(result);
 			
@@ -834,6 +836,7 @@ namespace csgui
 
 			// Show the dialog modally and determine if DialogResult = OK.
 			result = frmTechSupport.ShowDialog();
+			frmTechSupport.Dispose();
 			
 			Console.WriteLine(result);
 			

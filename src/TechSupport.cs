@@ -49,6 +49,7 @@ namespace csgui
             //StorView is always installed in Program Files\StorView, so read the icon from the stream instead
             Stream iconStream = assy.GetManifestResourceStream("csgui.App.ico");
             this.Icon = new Icon(iconStream);
+            iconStream.Close();
 
             mform = pform;
 
@@ -220,6 +221,9 @@ namespace csgui
             {
                 tracingEnabled = false;
             }
+
+            if (globalLog != null)  { globalLog.Close(); }
+            if (dsmTrace != null)   { dsmTrace.Close(); }
 
             // The link text doubles as the state the click handler reads, so these strings must
             // match the comparison there.
@@ -491,6 +495,7 @@ namespace csgui
             p.StartInfo.WorkingDirectory = @"tracing";
             p.StartInfo.FileName = "tl.bat";
             p.Start();
+            p.Close();
         }
 
         /// <summary>
@@ -544,6 +549,8 @@ namespace csgui
                 MessageBox.Show("Logging has successfully been disabled.  You must restart your computer for these settings to take effect.");
             }
 
+            globalLog.Close();
+            dsmTrace.Close();
             loadTracingInfo();
 
 

@@ -35,6 +35,7 @@ namespace csgui
             // breaks the lookup and the Icon constructor then fails.
             Stream iconStream = assy.GetManifestResourceStream("csgui.App.ico");
             this.Icon = new Icon(iconStream);
+            iconStream.Close();
         }
 
         /// <summary>
@@ -136,6 +137,7 @@ namespace csgui
             p.StartInfo.WorkingDirectory = @"tracing";
             p.StartInfo.FileName = "tl.bat";
             p.Start();
+            p.Close();
         }
     }
 }

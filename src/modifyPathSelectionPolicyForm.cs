@@ -33,6 +33,7 @@ namespace csgui
 			System.IO.Stream myStream = myAssembly.GetManifestResourceStream("csgui.App.ico");
 
 			Icon = new Icon(myStream);
+			myStream.Close();
 			this.Text = VersionInfo.SvpmProductName;
 
 			// The serial number goes after the designer text, which ends in a space, so the label
