@@ -229,8 +229,8 @@ namespace csgui
 					{
 						outStream.WriteLine("");
 						outStream.WriteLine(VersionInfo.VerSvpmLdInfoStr + ":");
-						string serialNumber1 = serialNumberFromInstanceName(managementObject["InstanceName"].ToString());
-						outStream.WriteLine("Serial Number..........: " + serialNumber1);
+						string serialNumber = serialNumberFromInstanceName(managementObject["InstanceName"].ToString());
+						outStream.WriteLine("Serial Number..........: " + serialNumber);
 						outStream.WriteLine("Reservations in use....: " + managementObject["ReservationsInUse"]);
 						string psp = managementObject["PathSelectionPolicy"].ToString();
 						outStream.Write("Path Selection Policy..: " + psp + "(");
@@ -307,8 +307,8 @@ namespace csgui
 						outStream.WriteLine("");
 						outStream.WriteLine("MPIO_GET_DESCRIPTOR:");
 						outStream.WriteLine("NumberPdos...: " + managementObject["NumberPdos"]);
-						string serialNumber1 = serialNumberFromInstanceName(managementObject["InstanceName"].ToString());
-						outStream.WriteLine("Serial Number: " + serialNumber1);
+						string serialNumber = serialNumberFromInstanceName(managementObject["InstanceName"].ToString());
+						outStream.WriteLine("Serial Number: " + serialNumber);
 						outStream.WriteLine("DeviceName...: " + managementObject["DeviceName"]);
 						outStream.WriteLine("InstanceName.: " + managementObject["InstanceName"]);
 						{
@@ -504,8 +504,6 @@ namespace csgui
 			Console.WriteLine("Setting the preferred path: {0}:{1}:{2}:{3}", 
 				portNumber, scsiPathId, targetId, lun);	
 
-			string instance = VersionInfo.VerSvpmMethods;
-
 			ObjectQuery mgmtQueryMpioDiskInfo = new ObjectQuery(
 				"select * from " 
 				+ VersionInfo.VerSvpmMethods);
@@ -599,8 +597,6 @@ namespace csgui
 		public void SetAutoBalanceEnabled(bool enabled)
 		{
 			Console.WriteLine("Setting auto balance enabled to {0} " + enabled);
-			string instance = VersionInfo.VerSvpmMethods;
-
 			ObjectQuery mgmtQueryMpioDiskInfo = new ObjectQuery(
 				"select * from " 
 				+ VersionInfo.VerSvpmMethods);
@@ -628,8 +624,6 @@ namespace csgui
 		public void SetInitialRebalanceInterval(uint initialRebalanceInterval)
 		{
 			Console.WriteLine("Setting initial rebalance interval to {0} " + initialRebalanceInterval);
-			string instance = VersionInfo.VerSvpmMethods;
-
 			ObjectQuery mgmtQueryMpioDiskInfo = new ObjectQuery(
 				"select * from " 
 				+ VersionInfo.VerSvpmMethods);
@@ -658,8 +652,6 @@ namespace csgui
 		public void SetRebalanceInterval(uint rebalanceInterval)
 		{
 			Console.WriteLine("Setting rebalance interval to {0} " + rebalanceInterval);
-			string instance = VersionInfo.VerSvpmMethods;
-
 			ObjectQuery mgmtQueryMpioDiskInfo = new ObjectQuery(
 				"select * from " 
 				+ VersionInfo.VerSvpmMethods);
@@ -688,8 +680,6 @@ namespace csgui
 		{
 			bool found = false;
 			Console.WriteLine("Setting Path Selection Policy to {0} for LD " + serialNumber, newPathSelectionPolicy);	
-
-			string instance = VersionInfo.VerSvpmMethods;
 
 			ObjectQuery mgmtQueryMpioDiskInfo = new ObjectQuery(
 				"select * from " 
@@ -938,26 +928,26 @@ namespace csgui
 					decimal sampleSeconds = 
 						(Convert.ToDecimal(perfData.rawTimestampSys100NS) 
 						- Convert.ToDecimal(cachedPerfData.rawTimestampSys100NS)) 
-						/ new decimal(10000000);
+						/ 10000000m;
 
 					//MBps = bytes * sec^-1 * 1 megabyte / 10^6 bytes
 					decimal totalMBpsBase2 = 
 						(Convert.ToDecimal(perfData.rawDiskBytesPerSec)- 
 						Convert.ToDecimal(cachedPerfData.rawDiskBytesPerSec))/ 
-						sampleSeconds / new decimal(1000000); 
+						sampleSeconds / 1000000m; 
 
 					//MBps = bytes * sec^-1 * 1 megabyte / 10^6 bytes
 					decimal totalReadMBpsBase2 = 
 						(Convert.ToDecimal(perfData.rawDiskReadBytesPerSec)-
 						Convert.ToDecimal(cachedPerfData.rawDiskReadBytesPerSec))/
-						sampleSeconds/ new decimal(1000000);
+						sampleSeconds/ 1000000m;
 						
 						
 					//MBps = bytes * sec^-1 * 1 megabyte / 10^6 bytes
 					decimal totalWriteMBpsBase2 = 
 						(Convert.ToDecimal(perfData.rawDiskWriteBytesPerSec)- 
 						Convert.ToDecimal(cachedPerfData.rawDiskWriteBytesPerSec))/ 
-						sampleSeconds/ new decimal(1000000);
+						sampleSeconds/ 1000000m;
 
 					//xfers * sec^-1 
 					decimal totalXfers = 
@@ -1555,14 +1545,14 @@ namespace csgui
 					}
 					else if (middleArray[i] == '4')
 					{
-						// The second character minus 48 ('0') is the table index, so only '0' to
+						// The second character minus '0' is the table index, so only '0' to
 						// '6' are in range. Any other character throws and the whole serial number
 						// becomes the invalid text.
-						serialNumber.Append(littleHex[(int)middleArray[i+1]-48]);
+						serialNumber.Append(littleHex[middleArray[i+1] - '0']);
 					}
 					else if (middleArray[i] == '6')
 					{
-						serialNumber.Append(bigHex[(int)middleArray[i+1]-48]);
+						serialNumber.Append(bigHex[middleArray[i+1] - '0']);
 					}
 				}
 				return serialNumber.ToString();
@@ -1607,11 +1597,11 @@ namespace csgui
 					}
 					else if (middleArray[i] == '4')
 					{
-						serialNumber.Append(littleHex[(int)middleArray[i+1]-48]);
+						serialNumber.Append(littleHex[middleArray[i+1] - '0']);
 					}
 					else if (middleArray[i] == '6')
 					{
-						serialNumber.Append(bigHex[(int)middleArray[i+1]-48]);
+						serialNumber.Append(bigHex[middleArray[i+1] - '0']);
 					}
 				}
 
@@ -1644,33 +1634,33 @@ namespace csgui
 			if (spaceIndex == -1) 
 			{
 				//if all we have is something like "8" then we are done
-				return ((int)int.Parse(perfName)).ToString();
+				return int.Parse(perfName).ToString();
 			}
 			else 
 			{
 				//if we have something like "12 C:" we have to skip some characters.
-				return ((int)int.Parse(perfName.Substring(0,spaceIndex))).ToString();
+				return int.Parse(perfName.Substring(0,spaceIndex)).ToString();
 			}
 		}
 
 		/// <summary>
-		/// Turns MB/s into display text. 0 gives "0", anything below 0.1 (decimal(1,0,0,false,1) is
-		/// 0.1) gives "0.1" so small but nonzero traffic stays visible, below 10 shows one decimal
-		/// (3.456 gives "3.5"), and larger values are whole numbers (42.7 gives "43"). Negative
-		/// values, from a counter reset, fall into the "0.1" branch.
+		/// Turns MB/s into display text. 0 gives "0", anything below 0.1 gives "0.1" so small but
+		/// nonzero traffic stays visible, below 10 shows one decimal (3.456 gives "3.5"), and
+		/// larger values are whole numbers (42.7 gives "43"). Negative values, from a counter
+		/// reset, fall into the "0.1" branch.
 		/// </summary>
 		private static string bytesSecFormatting(decimal bytesSec) 
 		{
 			string ret;
-			if (bytesSec == new decimal(0)) 
+			if (bytesSec == 0m) 
 			{
 				ret = "0";
 			}
-			else if (bytesSec < new decimal(1,0,0,false,1)) 
+			else if (bytesSec < 0.1m) 
 			{
 				ret = "0.1";
 			}
-			else if (bytesSec < new decimal(10)) 
+			else if (bytesSec < 10m) 
 			{
 				ret = bytesSec.ToString("F1");
 			}
@@ -1688,7 +1678,7 @@ namespace csgui
 		private static string xfersSecFormatting(decimal xfersSec) 
 		{
 			string ret;
-			if (xfersSec < new decimal(1)) 
+			if (xfersSec < 1m) 
 			{
 				ret = "0";
 			}
