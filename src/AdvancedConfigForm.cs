@@ -493,7 +493,7 @@ namespace csgui
             pdoRemovePeriod = mpioTimers.pdoRemovePeriod;
             // These values from mpioTimers are only starting values. All of them are overwritten
             // by the parsed input or the method returns.
-            pathVerifyOn = (bool)mpioTimers.pathVerifyEnabled;
+            pathVerifyOn = mpioTimers.pathVerifyEnabled;
 
             // An empty or non-numeric field throws here and aborts the whole apply. When that
             // happens, nothing is written.

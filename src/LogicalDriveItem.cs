@@ -227,10 +227,10 @@ namespace csgui
                     g.FillPath(pathHeaderPathBrush, pathHeaderPath);
                     g.DrawPath(penBlack, pathHeaderPath);
 
-                g.DrawString( "State", fontValueSmaller, fgColorBrush, (float)rectPathsHeader.X+12, (float)rectPathsHeader.Y + 5);
-                g.DrawString( "SCSI Address", fontValueSmaller, fgColorBrush, (float)rectPathsHeader.X + 63, (float)rectPathsHeader.Y + 5);
-                g.DrawString( "Controller", fontValueSmaller, fgColorBrush, (float)rectPathsHeader.X + 158, (float)rectPathsHeader.Y + 5);
-                g.DrawString( "Preferred Path", fontValueSmaller, fgColorBrush, (float)rectPathsHeader.X + 230, (float)rectPathsHeader.Y + 5);
+                g.DrawString( "State", fontValueSmaller, fgColorBrush, rectPathsHeader.X + 12, rectPathsHeader.Y + 5);
+                g.DrawString( "SCSI Address", fontValueSmaller, fgColorBrush, rectPathsHeader.X + 63, rectPathsHeader.Y + 5);
+                g.DrawString( "Controller", fontValueSmaller, fgColorBrush, rectPathsHeader.X + 158, rectPathsHeader.Y + 5);
+                g.DrawString( "Preferred Path", fontValueSmaller, fgColorBrush, rectPathsHeader.X + 230, rectPathsHeader.Y + 5);
 
                     SolidBrush[] altBkgs = new SolidBrush[2];
                     altBkgs[0] = new SolidBrush(Color.Gainsboro);

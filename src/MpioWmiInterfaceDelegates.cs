@@ -22,8 +22,7 @@ namespace csgui
 	public delegate void LogicalDriveChanged(MpioWmiInterface mpioInterface, MpioWmiLogicalDrive ld);
 
 	/// <summary>
-	/// Carries the whole table of drives and not a single change; the shown code does not define
-	/// its keys or values.
+	/// Carries the whole table of drives, keyed by serial number, and not a single change.
 	/// </summary>
 	public delegate void LogicalDriveListChanged(MpioWmiInterface mpioInterface, Hashtable logicalDrives);
 

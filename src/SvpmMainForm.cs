@@ -168,7 +168,7 @@ namespace csgui
 				// Are we  able to add all the logical drives into our list
 				// box? 
 				// Append them to the list of logical drives in order by alias
-				ArrayList sortedList = new ArrayList((ICollection) logicalDrives.Values);
+				ArrayList sortedList = new ArrayList(logicalDrives.Values);
 				// The sort relies on the drives' own comparison, so display order follows it and
 				// not the hashtable's arbitrary order.
 				sortedList.Sort();
@@ -242,8 +242,7 @@ namespace csgui
 			{
 				Console.WriteLine("Laying out the list!");
 				
-				int heightNeeded = 0;
-				int heightNeeded1 = 0;
+				int visibleHeight = 0;
 				
 				int visibleCount = 0;
 				
@@ -253,10 +252,9 @@ namespace csgui
 				foreach( LogicalDriveItem item in alLogicalDrives)
 				{
 					// AutoScrollPosition.Y is zero or negative when scrolled, so items are placed
-					// in scrolled coordinates. Only visible items advance heightNeeded1, so hidden
+					// in scrolled coordinates. Only visible items advance visibleHeight, so hidden
 					// items sit on the next visible one.
-					item.Location = new Point(0, heightNeeded1 + panLogicalDrives.AutoScrollPosition.Y);
-					heightNeeded += item.heightNeeded;
+					item.Location = new Point(0, visibleHeight + panLogicalDrives.AutoScrollPosition.Y);
 					item.Size = new Size(item.Width, item.heightNeeded);
 					
 					if( item.LogicalDrive == null )
@@ -266,7 +264,7 @@ namespace csgui
 					else
 					{
 						item.Visible = true;
-						heightNeeded1 += item.heightNeeded;
+						visibleHeight += item.heightNeeded;
 						
 						// Colours alternate by visible position, not pool index, so the first
 						// visible row is Gainsboro, the second WhiteSmoke, even with hidden items
@@ -287,7 +285,7 @@ namespace csgui
 				// When the rows fill the panel a vertical scrollbar appears, so rows get a fixed
 				// 421 width. Otherwise they fill the panel less 2 for its border, e.g. 439 - 2 =
 				// 437.
-				if( heightNeeded1 >= panLogicalDrives.Height )
+				if( visibleHeight >= panLogicalDrives.Height )
 				{
 					width = 421;
 				}
